@@ -37,6 +37,12 @@ namespace ExcelAddIn1
             ExcelPropertiesAccessors.set_values(Wb);
         }
 
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            Application.WorkbookOpen += Application_WorkbookOpen;
+            Application.NewWorkbook += ThisAddIn_NewWorkbook;
+        }
+
         private void ThisAddIn_Shutdown(object sender, EventArgs e)
         {
         }

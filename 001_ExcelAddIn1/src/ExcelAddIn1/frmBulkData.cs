@@ -16,6 +16,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
+using RalriLia;
 
 namespace ExcelAddIn1
 {

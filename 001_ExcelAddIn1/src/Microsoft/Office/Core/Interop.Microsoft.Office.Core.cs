@@ -12,6 +12,24 @@ public enum MsoDocProperties {
 }
 
 
+// ** DocumentProperties Interface
+[global::System.Runtime.InteropServices.ComImport]
+[global::System.Runtime.InteropServices.Guid("2DF8D04D-5BFA-101B-BDE5-00AA0044DE52")]
+[global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
+public interface DocumentProperties : global::System.Collections.IEnumerable {
+    [global::System.Runtime.CompilerServices.IndexerName("Item")]
+    Microsoft.Office.Core.DocumentProperty this[[global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object Index] {
+        [global::System.Runtime.InteropServices.DispId(0)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+                get;
+    }
+
+    [global::System.Runtime.InteropServices.DispId(3)]
+    [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+    Microsoft.Office.Core.DocumentProperty Add([global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.BStr)] string Name, [global::System.Runtime.InteropServices.In()] bool LinkToContent, [global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object Type, [global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object Value);
+}
+
+
 // ** DocumentProperty Interface
 [global::System.Runtime.InteropServices.ComImport]
 [global::System.Runtime.InteropServices.Guid("2DF8D04E-5BFA-101B-BDE5-00AA0044DE52")]

@@ -9,6 +9,83 @@ public delegate void AppEvents_WorkbookOpenEventHandler([global::System.Runtime.
 public delegate void AppEvents_NewWorkbookEventHandler([global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)] Microsoft.Office.Interop.Excel.Workbook Wb);
 
 
+// ** Application Interface
+[global::System.Runtime.InteropServices.ComImport]
+[global::System.Runtime.InteropServices.Guid("000208D5-0000-0000-C000-000000000046")]
+[global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
+public interface Application {
+    Microsoft.Office.Interop.Excel.Workbook ActiveWorkbook {
+        [global::System.Runtime.InteropServices.DispId(308)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+                get;
+    }
+
+    [global::System.Runtime.InteropServices.DispId(1586)]
+    void CalculateFull();
+
+    event Microsoft.Office.Interop.Excel.AppEvents_WorkbookOpenEventHandler WorkbookOpen;
+
+    event Microsoft.Office.Interop.Excel.AppEvents_NewWorkbookEventHandler NewWorkbook;
+}
+
+// ** Workbook Interface
+[global::System.Runtime.InteropServices.ComImport]
+[global::System.Runtime.InteropServices.Guid("000208DA-0000-0000-C000-000000000046")]
+[global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
+public interface Workbook {
+    object CustomDocumentProperties {
+        [global::System.Runtime.InteropServices.DispId(1234)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.IDispatch)]
+                get;
+    }
+
+    Microsoft.Office.Interop.Excel.Sheets Worksheets {
+        [global::System.Runtime.InteropServices.DispId(494)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+                get;
+    }
+}
+
+// ** Sheets Interface
+[global::System.Runtime.InteropServices.ComImport]
+[global::System.Runtime.InteropServices.Guid("000208D7-0000-0000-C000-000000000046")]
+[global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+[global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
+public interface Sheets {
+    [global::System.Runtime.InteropServices.DispId(181)]
+    [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.IDispatch)]
+    dynamic Add([global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object Before, [global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object After, [global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object Count, [global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object Type);
+}
+
+// ** Worksheet Interface
+[global::System.Runtime.InteropServices.ComImport]
+[global::System.Runtime.InteropServices.Guid("000208D8-0000-0000-C000-000000000046")]
+[global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
+public interface Worksheet {
+    string Name {
+        [global::System.Runtime.InteropServices.DispId(110)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.BStr)]
+                get;
+        [global::System.Runtime.InteropServices.DispId(110)]
+        [param: global::System.Runtime.InteropServices.In()]
+        [param: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.BStr)]
+                set;
+    }
+
+    Microsoft.Office.Interop.Excel.Range Cells {
+        [global::System.Runtime.InteropServices.DispId(238)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+                get;
+    }
+
+    Microsoft.Office.Interop.Excel.Range Columns {
+        [global::System.Runtime.InteropServices.DispId(241)]
+        [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Interface)]
+                get;
+    }
+}
+
+
 // ** Range Interface
 [global::System.Runtime.InteropServices.ComImport]
 [global::System.Runtime.InteropServices.Guid("00020846-0000-0000-C000-000000000046")]
@@ -21,7 +98,7 @@ public interface Range : global::System.Collections.IEnumerable {
     object AutoFit();
 
     [global::System.Runtime.CompilerServices.IndexerName("_Default")]
-    object this[[global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object RowIndex, [global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object ColumnIndex] {
+    dynamic this[[global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object RowIndex, [global::System.Runtime.InteropServices.In()]    [global::System.Runtime.InteropServices.Optional()]    [global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)] object ColumnIndex] {
         [global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
         [global::System.Runtime.InteropServices.DispId(0)]
         [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.Struct)]
