@@ -32,7 +32,7 @@ namespace Excel
         private static Type Build(Type standIn)
         {
             Type face = interfaces.Single(i => i.Name == standIn.Name || i.Name == "I" + standIn.Name);
-            TypeBuilder type = module.DefineType(standIn.Name + "Com", TypeAttributes.Public, standIn, new[] { face });
+            TypeBuilder type = module.DefineType(standIn.FullName + "Com", TypeAttributes.Public, standIn, new[] { face });
             foreach (ConstructorInfo constructor in standIn.GetConstructors())
             {
                 Type[] parameters = constructor.GetParameters().Select(p => p.ParameterType).ToArray();

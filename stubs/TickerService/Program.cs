@@ -25,6 +25,7 @@ namespace TickerService
         private readonly Dictionary<string, SortedDictionary<DateTime, double>> series = new Dictionary<string, SortedDictionary<DateTime, double>>();
         private readonly int dailyLimit;
         private readonly Dictionary<string, int> requestsToday = new Dictionary<string, int>();
+        private volatile bool listening;
 
         public Service(string prefix, string dataFile, int dailyLimit = 0)
         {
@@ -52,19 +53,23 @@ namespace TickerService
         public void Start()
         {
             listener.Start();
+            listening = true;
             new Thread(() =>
             {
-                try
+                while (listening)
                 {
-                    while (true)
+                    try
+                    {
                         Handle(listener.GetContext());
+                    }
+                    catch (Exception) { }
                 }
-                catch (Exception) when (!listener.IsListening) { }
             }) { IsBackground = true }.Start();
         }
 
         public void Stop()
         {
+            listening = false;
             listener.Close();
         }
 

@@ -105,7 +105,6 @@ namespace RalriLia
 						bool update_value = Boolean.Parse(strings.GetValue(6).ToString());
 						tickerQuery.SetValueUpdate = update_value;
 					}
-					tickerQuery.Value = "Not initialzed";
 					// A new topic takes the cached value of an existing equal query, so a
 					// duplicate formula shows a value before the next refresh.
 					foreach (int current in this.m_topics.Keys)
