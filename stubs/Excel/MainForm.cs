@@ -1,11 +1,13 @@
 // Part of the Excel stand-in: its window, with a toolbar, a sheet picker, a grid of the active
-// sheet and a line of the active workbook's custom document properties, and its RTD engine.
+// sheet and a line of the active workbook's custom document properties, and its RTD engine. The
+// toolbar also holds the buttons of the add-in's ribbons.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using Microsoft.Office.Tools.Ribbon;
 
 namespace Excel
 {
@@ -23,7 +25,7 @@ namespace Excel
         private int lastTopicId;
         private bool writing;
 
-        public MainForm(Application application)
+        public MainForm(Application application, IEnumerable<RibbonBase> ribbons)
         {
             this.application = application;
             Text = "Excel (stand-in)";
@@ -31,6 +33,8 @@ namespace Excel
             toolbar.Items.Add("New workbook", null, (s, e) => { application.CreateWorkbook(); RefreshView(); });
             toolbar.Items.Add("Open", null, (s, e) => Open());
             toolbar.Items.Add(sheetPicker);
+            foreach (RibbonButton button in ribbons.SelectMany(r => r.Tabs).SelectMany(t => t.Groups).SelectMany(g => g.Items))
+                toolbar.Items.Add(button.Label, null, (s, e) => { button.PerformClick(); RefreshView(); });
             sheetPicker.ComboBox.SelectionChangeCommitted += (s, e) => Pick(pickable[sheetPicker.SelectedIndex]);
             status.Items.Add(properties);
             grid.CellValueChanged += Grid_CellValueChanged;

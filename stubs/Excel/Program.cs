@@ -18,7 +18,7 @@ namespace Excel
                 RalriLia.Constants.server_host = args[server + 1].TrimEnd('/');
             Application application = ComTypes.New<Application>();
             ThisAddIn addIn = LoadAddIn(application);
-            System.Windows.Forms.Application.Run(new MainForm(application));
+            System.Windows.Forms.Application.Run(new MainForm(application, addIn.CreateRibbonObjects()));
             addIn.RunShutdown();
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for Office's VSTO runtime, the part of Office that loads an add-in. It holds only what
 // ThisAddIn calls, plus RunStartup and RunShutdown, through which a host runs an add-in.
 using System;
+using System.Linq;
+using Microsoft.Office.Tools.Ribbon;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 
 namespace Microsoft.VisualStudio.Tools.Applications.Runtime
@@ -64,6 +66,13 @@ namespace Microsoft.Office.Tools
         protected void BeginInit() { }
         protected void EndInit() { }
 
+        /// <summary>As for designer ribbons: a new instance of every ribbon class in the add-in's assembly.</summary>
+        public virtual RibbonBase[] CreateRibbonObjects()
+        {
+            return GetType().Assembly.GetTypes().Where(t => typeof(RibbonBase).IsAssignableFrom(t))
+                .Select(t => (RibbonBase)Activator.CreateInstance(t, true)).ToArray();
+        }
+
         /// <summary>The load sequence a host runs once it has created the add-in.</summary>
         public void RunStartup()
         {
@@ -81,6 +90,11 @@ namespace Microsoft.Office.Tools
 
     public class Factory
     {
+        public RibbonFactory GetRibbonFactory()
+        {
+            return new RibbonFactory();
+        }
+
         public CustomTaskPaneCollection CreateCustomTaskPaneCollection(IServiceProvider serviceProvider, IHostItemProvider hostItemProvider, string primaryCookie, string identifier, object containerComponent)
         {
             return new CustomTaskPaneCollection();
