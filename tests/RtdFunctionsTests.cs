@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Excel;
 using RalriLia;
@@ -61,7 +64,17 @@ namespace Tests
         public void ReadAnswersTheValueAtTheDateAndRefreshesEachTopicInBulk()
         {
             Assert.Equal(100.5, Connect(1, Token, "True", "ACME", "2024-01-06T00:00:00", "True", "1"));
-            Assert.Equal(56.3, Connect(2, Token, "True", "GLOBEX", "-", "True", "2"));
+            // A "-" date goes out in the service's format, whatever the culture's time separator.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+            try
+            {
+                Assert.Equal(56.3, Connect(2, Token, "True", "GLOBEX", "-", "True", "2"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.True(Notified(15));
             var values = RefreshData();
@@ -119,7 +132,11 @@ namespace Tests
             Assert.Equal("Function Arguments Error", Connect(1, Token, "maybe", "ACME", "-", "True", "1"));
 
             Assert.StartsWith("Login Required", (string)Connect(2, "", "True", "ACME", "-", "True", "1"));
-            Assert.Equal("Login Required", RefreshData()[2]);
+            Assert.StartsWith("Login Required", (string)Connect(3, "ticker_info", "", "ACME", "name"));
+            server.DisconnectData(3);
+            var values = RefreshData();
+            Assert.Equal(new[] { 2 }, values.Keys);
+            Assert.Equal("Login Required", values[2]);
         }
 
         [Fact]
@@ -141,6 +158,44 @@ namespace Tests
             Assert.Equal("Connection Failure", Connect(2, Token, "True", "GLOBEX", "-", "True", "1"));
             Assert.Equal(100.5, Connect(3, Token, "True", "ACME", "2024-01-06T00:00:00", "True", "1"));
             Assert.Empty(RefreshData());
+
+            // A failure that brings no response, as when the connection drops, is a connection failure too.
+            TcpListener unanswering = Unanswering();
+            try
+            {
+                Assert.Equal("Connection Failure", Connect(4, Token, "True", "GLOBEX", "-", "True", "1"));
+                Assert.Equal("Connection Failure", Connect(5, "ticker_info", Token, "ACME", "name"));
+                Assert.Equal("Connection Failure", Connect(6, Token, "True", "ACME", "2024-03-01T00:00:00", "False", "42.5", "False"));
+            }
+            finally
+            {
+                unanswering.Stop();
+            }
+        }
+
+        /// <summary>Listens at the service's address, reads each request and closes the connection unanswered.</summary>
+        private static TcpListener Unanswering()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, new Uri(Constants.server_host).Port);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                        using (TcpClient client = listener.AcceptTcpClient())
+                        {
+                            client.ReceiveTimeout = 1000;
+                            try
+                            {
+                                while (client.GetStream().Read(new byte[4096], 0, 4096) > 0) { }
+                            }
+                            catch (System.IO.IOException) { }
+                        }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            return listener;
         }
     }
 }

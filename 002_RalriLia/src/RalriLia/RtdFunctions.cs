@@ -3,6 +3,7 @@ using System;
 using Microsoft.Office.Interop.Excel;
 using System.Timers; // Assembly System
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net; // Assembly System
 using System.IO; // Assembly mscorlib
@@ -88,7 +89,7 @@ namespace RalriLia
 					{
 						// A "-" date stands for the current moment and is flagged so the query can
 						// tell it apart from an explicit date.
-						date = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+						date = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
 						date_as_none = true;
 					}
 					bool option = Boolean.Parse(strings.GetValue(4).ToString());
@@ -143,6 +144,7 @@ namespace RalriLia
 			// stopped by the user.
 			m_timer.Stop();
 			m_topics.Remove(TopicID);
+			m_topics_info.Remove(TopicID);
 			if (!timer_stopped)
 			{
 				m_timer.Start();
@@ -281,6 +283,10 @@ namespace RalriLia
 						// HTTP 429 is the provider's daily request limit; every other web failure
 						// is shown as "Connection Error".
 						value = "You have reached your server requests limit for the day. Upgrade your subscription on www.quotes-service.example if you wish to increase your limit.";
+					}
+					if (httpResponse != null)
+					{
+						httpResponse.Close();
 					}
 					// When the host cannot be reached, no topics are reported, so cells keep their
 					// last values rather than showing an error.

@@ -75,9 +75,16 @@ namespace RalriLia
             }
             catch (WebException e)
             {
+                if (e.Response == null)
+                {
+                    //  no response, the server is unreachable; the value stays unset, so the next
+                    //  refresh asks again
+                    return "Connection Failure";
+                }
                 if (((HttpWebResponse)e.Response).StatusCode == HttpStatusCode.NotFound)
                 {
                     //  invalid ticker
+                    e.Response.Close();
                     value = "Invalid Ticker Name";
                     return value;
                 }
@@ -87,6 +94,7 @@ namespace RalriLia
                     Stream ss = e.Response.GetResponseStream();
                     StreamReader sr = new StreamReader(ss);
                     responseString = (string)sr.ReadToEnd();
+                    e.Response.Close();
                     data = JsonConvert.DeserializeObject(responseString);
                     value = data.message.Value;
                     return value;

@@ -180,10 +180,11 @@ namespace RalriLia
             }
             catch (WebException e)
             {
-                if(e.Status == WebExceptionStatus.ConnectFailure)
+                if(e.Status == WebExceptionStatus.ConnectFailure || e.Response == null)
                 {
-                    // On a connection failure a previously fetched value is kept, so the cell
-                    // keeps showing the last number instead of the error text.
+                    // On a connection failure, or any other failure that brings no response, a
+                    // previously fetched value is kept, so the cell keeps showing the last number
+                    // instead of the error text.
                     if(value == null) {
                         value = "Connection Failure";
                     }          
@@ -210,6 +211,7 @@ namespace RalriLia
                         string returned = any.message.Value;
                         value = returned;
                     }
+                    httpResponse.Close();
                 }
             }
 
@@ -285,6 +287,11 @@ namespace RalriLia
             catch (WebException e)
             {
                 var httpResponse = (HttpWebResponse)e.Response;
+                // With no response, get_value handles the failure as a connection failure.
+                if (httpResponse == null)
+                {
+                    throw;
+                }
 
                 if (httpResponse.StatusCode == System.Net.HttpStatusCode.NotFound)
                 {
@@ -305,6 +312,7 @@ namespace RalriLia
                         result = any.message.Value;
                     }
                 }
+                httpResponse.Close();
             }
             return result;
                
