@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -152,6 +153,11 @@ namespace Tests
             Workbook opened = excel.OpenWorkbook(csv);
             Assert.Equal("token-2", Token(opened));
             Assert.Equal("2", opened.Worksheets.Active[2, 2]);
+
+            // A workbook that has the property already, as a saved one does, takes the current value.
+            opened.CustomDocumentProperties.Items.Single().Value = "token-1";
+            typeof(ExcelPropertiesAccessors).GetMethod("set_values").Invoke(null, new object[] { opened });
+            Assert.Equal("token-2", Token(opened));
         }
 
         [Fact]
@@ -167,24 +173,40 @@ namespace Tests
                 [Ticker("ACME", "radLastnPoints", Points("2"))] = new[,] { { "2024-01-05", "100.5" }, { "2024-01-08", "103" } },
                 [Ticker("GLOBEX", "radAllValues")] = new[,] { { "2024-02-01", "55.1" }, { "2024-02-02", "54.8" }, { "2024-02-05", "56.3" } },
             };
-            foreach (var fetch in expected)
+            // Dates go out in the service's form, whatever the culture's calendar.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
             {
-                int sheets = excel.ActiveWorkbook.Worksheets.Items.Count;
-                Assert.Equal(DialogResult.OK, BulkData(fetch.Key, messages));
-
-                Worksheet sheet = excel.ActiveWorkbook.Worksheets.Active;
-                Assert.Equal(sheets + 1, excel.ActiveWorkbook.Worksheets.Items.Count);
-                Assert.Equal(fetch.Key == expected.Keys.Last() ? "GLOBEX" + ThisAddIn.WorksheetCount : "ACME" + ThisAddIn.WorksheetCount, sheet.Name);
-                Assert.Equal("DATE/TIME", sheet[1, 1]);
-                Assert.Equal("VALUE", sheet[1, 2]);
-                Assert.Equal(DBNull.Value, sheet[2, 1]);
-                for (int row = 0; row < fetch.Value.GetLength(0); row++)
+                foreach (var fetch in expected)
                 {
-                    Assert.Equal(DateTime.Parse(fetch.Value[row, 0]).ToString(), sheet[row + 3, 1]);
-                    Assert.Equal(fetch.Value[row, 1], sheet[row + 3, 2]);
+                    int sheets = excel.ActiveWorkbook.Worksheets.Items.Count;
+                    Assert.Equal(DialogResult.OK, BulkData(fetch.Key, messages));
+
+                    Worksheet sheet = excel.ActiveWorkbook.Worksheets.Active;
+                    Assert.Equal(sheets + 1, excel.ActiveWorkbook.Worksheets.Items.Count);
+                    Assert.Equal(fetch.Key == expected.Keys.Last() ? "GLOBEX" + ThisAddIn.WorksheetCount : "ACME" + ThisAddIn.WorksheetCount, sheet.Name);
+                    Assert.Equal("DATE/TIME", sheet[1, 1]);
+                    Assert.Equal("VALUE", sheet[1, 2]);
+                    Assert.Equal(DBNull.Value, sheet[2, 1]);
+                    for (int row = 0; row < fetch.Value.GetLength(0); row++)
+                    {
+                        Assert.Equal(DateTime.Parse(fetch.Value[row, 0], CultureInfo.InvariantCulture).ToString(), sheet[row + 3, 1]);
+                        Assert.Equal(fetch.Value[row, 1], sheet[row + 3, 2]);
+                    }
+                    Assert.Equal(DBNull.Value, sheet[fetch.Value.GetLength(0) + 3, 2]);
                 }
-                Assert.Equal(DBNull.Value, sheet[fetch.Value.GetLength(0) + 3, 2]);
             }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            // A sheet name that the workbook has taken leaves the new sheet the name Excel gave it.
+            excel.ActiveWorkbook.Worksheets.Active.Name = "ACME" + (ThisAddIn.WorksheetCount + 1);
+            Assert.Equal(DialogResult.OK, BulkData(Ticker("ACME", "radLastnPoints", Points("2")), messages));
+            Assert.StartsWith("Sheet", excel.ActiveWorkbook.Worksheets.Active.Name);
+            Assert.Equal("103", excel.ActiveWorkbook.Worksheets.Active[4, 2]);
             Assert.Empty(messages);
         }
 
@@ -208,6 +230,12 @@ namespace Tests
             excel.ActiveWorkbook.CustomDocumentProperties.Items.Clear();
             Assert.Equal(DialogResult.None, BulkData(Ticker("ACME", "radAllValues"), messages));
             Assert.Equal(new[] { "Login required", "Login required" }, messages);
+
+            // The service's refusal of a token is told too.
+            Login("no-such-token");
+            messages.Clear();
+            Assert.Equal(DialogResult.None, BulkData(Ticker("ACME", "radAllValues"), messages));
+            Assert.Equal(new[] { "" }, messages);
 
             Login("demo-token");
             foreach (var check in checks)

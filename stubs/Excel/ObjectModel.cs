@@ -8,6 +8,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 
 namespace Excel
 {
@@ -94,7 +95,7 @@ namespace Excel
         /// <summary>Adds a sheet before the active one and makes it active.</summary>
         public object Add(object Before = null, object After = null, object Count = null, object Type = null)
         {
-            Worksheet sheet = ComTypes.New<Worksheet>("Sheet" + (Items.Count + 1));
+            Worksheet sheet = ComTypes.New<Worksheet>(this, "Sheet" + (Items.Count + 1));
             Items.Insert(Active == null ? 0 : Items.IndexOf(Active), sheet);
             return Active = sheet;
         }
@@ -104,16 +105,30 @@ namespace Excel
     {
         public const int Width = 26;
         public readonly DataTable Table = new DataTable();
+        private readonly Sheets owner;
+        private string name;
 
-        public Worksheet(string name)
+        public Worksheet(Sheets owner, string name)
         {
+            this.owner = owner;
             Name = name;
             for (int column = 0; column < Width; column++)
                 Table.Columns.Add(((char)('A' + column)).ToString(), typeof(object));
             this[50, 1] = null;
         }
 
-        public string Name { get; set; }
+        /// <summary>As in Excel, a name that another sheet of the workbook has is refused.</summary>
+        public string Name
+        {
+            get { return name; }
+            set
+            {
+                if (owner.Items.Any(s => s != this && string.Equals(s.Name, value, StringComparison.OrdinalIgnoreCase)))
+                    throw new COMException("The sheet name " + value + " is taken.");
+                name = value;
+            }
+        }
+
         public Range Cells { get { return ComTypes.New<Range>(this, 1, 1, Width); } }
         public Range Columns { get { return Cells; } }
 
@@ -191,8 +206,11 @@ namespace Excel
             get { return Items.First(p => p.Name == (string)Index); }
         }
 
+        /// <summary>As in Excel, a name that a property has already is refused.</summary>
         public DocumentProperty Add(string Name, bool LinkToContent, object Type, object Value)
         {
+            if (Items.Any(p => p.Name == Name))
+                throw new COMException("A property named " + Name + " exists already.");
             DocumentProperty property = ComTypes.New<DocumentProperty>(this, Name, Type, Value);
             Items.Add(property);
             return property;

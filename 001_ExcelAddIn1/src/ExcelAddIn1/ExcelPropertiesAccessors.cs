@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Core;
 
@@ -14,6 +15,7 @@ namespace ExcelAddIn1
 
         public static void set_values(Workbook Wb)
         {
+            workbooks.RemoveAll(is_closed);
             if (workbooks.Count <= 0)
                 return;
             var a = workbooks.ElementAt(0);
@@ -22,6 +24,8 @@ namespace ExcelAddIn1
             
             foreach (Microsoft.Office.Core.DocumentProperty item_a in a_prop)
             {
+                if (readDocumentProperty(Wb, item_a.Name) != null)
+                    b_prop[item_a.Name].Delete();
                 b_prop.Add(item_a.Name, false, item_a.Type, item_a.Value);
             }
 
@@ -34,7 +38,9 @@ namespace ExcelAddIn1
                 return;
             var Wb = Globals.ThisAddIn.Application.ActiveWorkbook;
 
-            workbooks.Add(Wb);
+            workbooks.RemoveAll(is_closed);
+            if (!workbooks.Contains(Wb))
+                workbooks.Add(Wb);
 
             foreach (Workbook wb in workbooks)
             {
@@ -47,6 +53,21 @@ namespace ExcelAddIn1
 
             if(updateSheet)
                 Globals.ThisAddIn.Application.CalculateFull();
+        }
+
+        /// <summary>
+        /// A tracked workbook that has since been closed is dropped: Excel refuses every call on it.
+        /// </summary>
+        static bool is_closed(Workbook wb)
+        {
+            try
+            {
+                return wb.CustomDocumentProperties == null;
+            }
+            catch (COMException)
+            {
+                return true;
+            }
         }
 
         public static string readDocumentProperty(Workbook wb, string propertyName)

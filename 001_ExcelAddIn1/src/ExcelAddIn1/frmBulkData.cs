@@ -150,8 +150,8 @@ namespace ExcelAddIn1
             }
             catch (WebException webex)
             {
-                // A connection failure and an HTTP 404 each get a message. Every WebException
-                // keeps the dialog open.
+                // A connection failure, an HTTP 404 and any other failure each get a message.
+                // Every WebException keeps the dialog open.
                 if (webex.Status == WebExceptionStatus.ConnectFailure)
                 {
                     System.Windows.Forms.MessageBox.Show("Server connection failure");
@@ -161,8 +161,20 @@ namespace ExcelAddIn1
                 {
                     System.Windows.Forms.MessageBox.Show("Error fetching ticker data from server.\n" + webex.Message);
                 }
+                else if (webex.Status != WebExceptionStatus.ConnectFailure)
+                {
+                    System.Windows.Forms.MessageBox.Show("Error fetching data from server.\n" + webex.Message);
+                }
+                if (errorResponse != null)
+                {
+                    errorResponse.Close();
+                }
                 this.DialogResult = System.Windows.Forms.DialogResult.None;
                 return;
+            }
+            catch (JsonReaderException)
+            {
+                // A body that is not JSON is reported below, as no data.
             }
 
             if (jaBulkData == null)
@@ -184,7 +196,15 @@ namespace ExcelAddIn1
             // the sheet "ABC3". The name uses the untrimmed ticker text.
             Microsoft.Office.Interop.Excel.Worksheet newWorksheet = Globals.ThisAddIn.Application.ActiveWorkbook.Worksheets.Add();
             ThisAddIn.WorksheetCount++;
-            newWorksheet.Name = txtTickerName.Text + ThisAddIn.WorksheetCount.ToString();
+            try
+            {
+                newWorksheet.Name = txtTickerName.Text + ThisAddIn.WorksheetCount.ToString();
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                // Excel refuses a name that is taken, too long or holds a character that sheet
+                // names can't have; the sheet then keeps the name Excel gave it.
+            }
 
             // Starts at 2 and is incremented before each write, so the first data row is 3 and row
             // 2 stays empty under the headers.
@@ -221,9 +241,9 @@ namespace ExcelAddIn1
             if (sBulkDataFetchMode == 1)
             {
                 // Dates go out to the second in local time, formatted as yyyy-MM-ddTHH:mm:ss with
-                // no zone suffix.
-                fromDate = dtpFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss");
-                toDate = dtpTo.Value.ToString("yyyy-MM-ddTHH:mm:ss");
+                // no zone suffix, in the invariant culture whatever the user's calendar.
+                fromDate = dtpFrom.Value.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                toDate = dtpTo.Value.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 theURL = Constants.server_host + "/api/value/" + txtTickerName.Text.Trim() + "/" + "?from=" + fromDate + "&to=" + toDate;
             }
                 
@@ -253,9 +273,9 @@ namespace ExcelAddIn1
             objStream.Close();
             wrResponse.Close();
 
-            // A body that is not a JSON array fails this cast. An empty array "[]" returns a
-            // JArray with Count 0.
-            JArray ja = (JArray)JsonConvert.DeserializeObject(jsonData);
+            // A JSON body that is not an array gives null. An empty array "[]" returns a JArray
+            // with Count 0.
+            JArray ja = JsonConvert.DeserializeObject(jsonData) as JArray;
 
             return ja;
         }
