@@ -356,7 +356,7 @@ namespace RalriLia
 				m_topics_info = new Dictionary<int, TickerInfoQuery>();
 				m_callback = callback;
 				m_timer = new Timer();
-				m_timer.Interval = 10000;
+				m_timer.Interval = Constants.timer_interval;
 				m_timer.Elapsed += new ElapsedEventHandler(this.TimerEventHandler);
 				return 1;
 			}
