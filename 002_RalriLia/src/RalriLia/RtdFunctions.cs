@@ -93,13 +93,13 @@ namespace RalriLia
 						date_as_none = true;
 					}
 					bool option = Boolean.Parse(strings.GetValue(4).ToString());
-					double num = Double.Parse(strings.GetValue(5).ToString());
+					double mode_or_setvalue = Double.Parse(strings.GetValue(5).ToString());
 					// The update flag is static on TickerQuery and is also copied into
 					// update_excel_values, so the most recently connected topic sets it for every
 					// topic.
 					TickerQuery.update = hupdate;
 					update_excel_values = hupdate;
-					TickerQuery tickerQuery = new TickerQuery(ticker, num, date, option, date_as_none);
+					TickerQuery tickerQuery = new TickerQuery(ticker, mode_or_setvalue, date, option, date_as_none);
 					if (!option)
 					{
 						// Only non-option queries pass a seventh argument.
@@ -108,12 +108,12 @@ namespace RalriLia
 					}
 					// A new topic takes the cached value of an existing equal query, so a
 					// duplicate formula shows a value before the next refresh.
-					foreach (int current in this.m_topics.Keys)
+					foreach (int topic_id in this.m_topics.Keys)
 					{
-						TickerQuery tickerQuery2 = this.m_topics[current];
-						if (tickerQuery.equals(tickerQuery2))
+						TickerQuery existing_query = this.m_topics[topic_id];
+						if (tickerQuery.equals(existing_query))
 						{
-							tickerQuery.Value = tickerQuery2.Value;
+							tickerQuery.Value = existing_query.Value;
 							break;
 						}
 					}
@@ -160,7 +160,7 @@ namespace RalriLia
 		{
 			// The flag is captured before it is cleared, so that the pending refresh still gets
 			// past the update check below.
-			bool flag = this.refresh_request;
+			bool refresh_pending = this.refresh_request;
 			
 			if (this.refresh_request)
 			{
@@ -177,30 +177,30 @@ namespace RalriLia
 			// Required".
 			if (string.IsNullOrEmpty(this.token))
 			{
-				object[,] array = new object[2, this.m_topics_info.Count + this.m_topics.Count];
-				int num = 0;
-				foreach (int current in this.m_topics_info.Keys)
+				object[,] result = new object[2, this.m_topics_info.Count + this.m_topics.Count];
+				int row = 0;
+				foreach (int topic_id in this.m_topics_info.Keys)
 				{
-					array[0, num] = current;
-					array[1, num] = "Login Required";
-					num++;
+					result[0, row] = topic_id;
+					result[1, row] = "Login Required";
+					row++;
 				}
-				foreach (int current2 in this.m_topics.Keys)
+				foreach (int topic_id in this.m_topics.Keys)
 				{
-					array[0, num] = current2;
-					array[1, num] = "Login Required";
-					num++;
+					result[0, row] = topic_id;
+					result[1, row] = "Login Required";
+					row++;
 				}
 				topicCount = this.m_topics_info.Count + this.m_topics.Count;
 				if (!this.timer_stopped)
 				{
 					this.m_timer.Start();
 				}
-				return array;
+				return result;
 			}
 			// While updates are switched off, nothing is sent to Excel unless a refreshData
 			// request is pending. An empty array with a count of zero leaves every cell unchanged.
-			if (!update_excel_values && !flag)
+			if (!update_excel_values && !refresh_pending)
 			{
 				Array result = new object[0, 2];
 				topicCount = 0;
@@ -212,24 +212,24 @@ namespace RalriLia
 			}
 			try
 			{
-				int num2 = 0;
-				foreach (int current3 in this.m_topics.Keys)
+				int row_count = 0;
+				foreach (int topic_id in this.m_topics.Keys)
 				{
 					// This counts the rows needed: one for each option topic, which is always
 					// fetched in bulk, and one for each non-option topic that has no value yet.
-					if (this.m_topics[current3].OpOption || (!this.m_topics[current3].OpOption && this.m_topics[current3].Value == null))
+					if (this.m_topics[topic_id].OpOption || (!this.m_topics[topic_id].OpOption && this.m_topics[topic_id].Value == null))
 					{
-						num2++;
+						row_count++;
 					}
 				}
-				foreach (int current4 in this.m_topics_info.Keys)
+				foreach (int topic_id in this.m_topics_info.Keys)
 				{
-					if (this.m_topics_info[current4].Value == null)
+					if (this.m_topics_info[topic_id].Value == null)
 					{
-						num2++;
+						row_count++;
 					}
 				}
-				object[,] array2 = new object[2, num2];
+				object[,] result = new object[2, row_count];
 				try
 				{
 					JValue jValue = null;
@@ -239,40 +239,40 @@ namespace RalriLia
 						// The bulk response pairs each value with the topic id that
 						// create_bulk_data sent, so rows are written in response order rather than
 						// topic order.
-						array2[0, i] = jArray.ToArray()[i]["excel_topic_id"].Value<int>();
-						jValue = (JValue)((JToken)jArray.ToArray()[i]["value"]).Value<object>();
+						result[0, i] = jArray.ToArray()[i]["excel_topic_id"].Value<int>();
+						jValue = (JValue)jArray.ToArray()[i]["value"].Value<object>();
 						// The value is cached on the topic so that non-option topics with a value
 						// are not queried again, and so that new identical queries can reuse it.
-						this.m_topics[int.Parse(array2[0, i].ToString())].Value = jValue.Value.ToString();
-						array2[1, i] = jValue.Value.ToString();
+						this.m_topics[int.Parse(result[0, i].ToString())].Value = jValue.Value.ToString();
+						result[1, i] = jValue.Value.ToString();
 					}
-					// Entries after the bulk rows start here. The array was sized in num2 as
+					// Entries after the bulk rows start here. The array was sized in row_count as
 					// option topics plus uncached non-option and info topics, so the bulk response
 					// must not return more rows than there are option topics.
-					int num3 = jArray.Count;
-					foreach (int current5 in this.m_topics.Keys)
+					int row = jArray.Count;
+					foreach (int topic_id in this.m_topics.Keys)
 					{
-						if (!this.m_topics[current5].OpOption && this.m_topics[current5].Value == null)
+						if (!this.m_topics[topic_id].OpOption && this.m_topics[topic_id].Value == null)
 						{
-							array2[0, num3] = current5;
-							array2[1, num3++] = this.m_topics[current5].get_value(this.token).ToString();
+							result[0, row] = topic_id;
+							result[1, row++] = this.m_topics[topic_id].get_value(this.token).ToString();
 						}
 					}
-					foreach (int current6 in this.m_topics_info.Keys)
+					foreach (int topic_id in this.m_topics_info.Keys)
 					{
-						if (this.m_topics_info[current6].Value == null)
+						if (this.m_topics_info[topic_id].Value == null)
 						{
-							array2[0, num3] = current6;
-							array2[1, num3] = this.m_topics_info[current6].get_value(this.token).ToString();
-							num3++;
+							result[0, row] = topic_id;
+							result[1, row] = this.m_topics_info[topic_id].get_value(this.token).ToString();
+							row++;
 						}
 					}
-					topicCount = num2;
+					topicCount = row_count;
 					if (!this.timer_stopped)
 					{
 						this.m_timer.Start();
 					}
-					return array2;
+					return result;
 				}
 				catch (WebException ex)
 				{
@@ -304,26 +304,26 @@ namespace RalriLia
 					this.logErrors(ex.ToString());
 					// The result is rebuilt so that every info and ticker topic shows the same
 					// message.
-					array2 = new object[2, this.m_topics_info.Count + this.m_topics.Count];
-					int num4 = 0;
-					foreach (int current7 in this.m_topics_info.Keys)
+					result = new object[2, this.m_topics_info.Count + this.m_topics.Count];
+					int row = 0;
+					foreach (int topic_id in this.m_topics_info.Keys)
 					{
-						array2[0, num4] = current7;
-						array2[1, num4] = value;
-						num4++;
+						result[0, row] = topic_id;
+						result[1, row] = value;
+						row++;
 					}
-					foreach (int current8 in this.m_topics.Keys)
+					foreach (int topic_id in this.m_topics.Keys)
 					{
-						array2[0, num4] = current8;
-						array2[1, num4] = value;
-						num4++;
+						result[0, row] = topic_id;
+						result[1, row] = value;
+						row++;
 					}
 					topicCount = this.m_topics_info.Count + this.m_topics.Count;
 					if (!this.timer_stopped)
 					{
 						this.m_timer.Start();
 					}
-					return array2;
+					return result;
 				}
 			}
 			catch (Exception ex)
@@ -331,20 +331,20 @@ namespace RalriLia
 				logErrors(ex.StackTrace);
 				// Only ticker topics are refreshed here. Each one falls back to its own single
 				// query, which can raise an error of its own that is not caught in this method.
-				object[,] array3 = new object[2, m_topics.Count];
-				int num5 = 0;
-				foreach (int current9 in this.m_topics.Keys)
+				object[,] result = new object[2, m_topics.Count];
+				int row = 0;
+				foreach (int topic_id in this.m_topics.Keys)
 				{
-					array3[0, num5] = current9;
-					array3[1, num5] = this.m_topics[current9].get_value(this.token);
-					num5++;
+					result[0, row] = topic_id;
+					result[1, row] = this.m_topics[topic_id].get_value(this.token);
+					row++;
 				}
 				topicCount = this.m_topics.Count;
 				if (!this.timer_stopped)
 				{
 					this.m_timer.Start();
 				}
-				return array3;
+				return result;
 			}
 		}
 
@@ -420,53 +420,46 @@ namespace RalriLia
 			webRequest.Method = "POST";
 			webRequest.Headers.Add("Authorization", string.Format("Token {0}", this.token));
 			webRequest.Headers.Add("X_ODD_SOURCE", "Excel");
-			string s = string.Format("excel_mode={0}&tickers={1}", "True", this.create_bulk_data());
-			byte[] bytes = Encoding.UTF8.GetBytes(s);
+			string body = string.Format("excel_mode={0}&tickers={1}", "True", this.create_bulk_data());
+			byte[] bytes = Encoding.UTF8.GetBytes(body);
 			webRequest.ContentType = "application/x-www-form-urlencoded";
-			webRequest.ContentLength = (long)bytes.Length;
-			Stream requestStream = webRequest.GetRequestStream();
-			requestStream.Write(bytes, 0, bytes.Length);
-			requestStream.Close();
+			webRequest.ContentLength = bytes.Length;
+			Stream dataStream = webRequest.GetRequestStream();
+			dataStream.Write(bytes, 0, bytes.Length);
+			dataStream.Close();
 			WebResponse response = webRequest.GetResponse();
-			requestStream = response.GetResponseStream();
-			StreamReader streamReader = new StreamReader(requestStream);
-			string value = streamReader.ReadToEnd();
+			dataStream = response.GetResponseStream();
+			StreamReader streamReader = new StreamReader(dataStream);
+			string responseString = streamReader.ReadToEnd();
 			streamReader.Close();
-			requestStream.Close();
+			dataStream.Close();
 			response.Close();
-			JArray result = (JArray)JsonConvert.DeserializeObject(value);
-			return result;
+			return (JArray)JsonConvert.DeserializeObject(responseString);
 		}
 		private string create_bulk_data()
 		{
-			string text = "";
-			foreach (int current in this.m_topics.Keys)
+			string topics = "";
+			foreach (int topic_id in this.m_topics.Keys)
 			{
-				TickerQuery tickerQuery = this.m_topics[current];
+				TickerQuery tickerQuery = this.m_topics[topic_id];
 				// Only option topics are sent in bulk. Non-option topics are fetched one by one in
 				// RefreshData.
 				if (tickerQuery.OpOption)
 				{
-					string arg = "{{\"excel_topic_id\": \"{0}\",\"excel_mode\": {1},\"ticker\": \"{2}\",\"date\": \"{3}\"}}";
-					object[] args = new object[4];
-					args[0] = current.ToString();
-					args[1] = tickerQuery.Mode.ToString();
-					args[2] = tickerQuery.Ticker;
-					args[3] = tickerQuery.Date;
-					string value = string.Format(arg, args);
-					if (string.IsNullOrEmpty(text))
+					string format = "{{\"excel_topic_id\": \"{0}\",\"excel_mode\": {1},\"ticker\": \"{2}\",\"date\": \"{3}\"}}";
+					string topic = string.Format(format, topic_id.ToString(), tickerQuery.Mode.ToString(), tickerQuery.Ticker, tickerQuery.Date);
+					if (string.IsNullOrEmpty(topics))
 					{
-						text = value;
+						topics = topic;
 					}
 					else
 					{
-						text = text + ", " + value;
+						topics = topics + ", " + topic;
 					}
 				}
 			}
 			// With no option topics this sends an empty JSON list, "[]".
-			text = "[" + text + "]";
-			return text;
+			return "[" + topics + "]";
 		}
 	}
 }
