@@ -65,7 +65,7 @@ namespace RalriLia
                 {
                     System.IO.Stream ResponseStream = response.GetResponseStream();
                     StreamReader Reader = new StreamReader(ResponseStream);
-                    responseString = (String)Reader.ReadToEnd();
+                    responseString = Reader.ReadToEnd();
                     data = JsonConvert.DeserializeObject(responseString);
                     Reader.Close();
                     ResponseStream.Close();
@@ -93,7 +93,7 @@ namespace RalriLia
 
                     Stream ss = e.Response.GetResponseStream();
                     StreamReader sr = new StreamReader(ss);
-                    responseString = (string)sr.ReadToEnd();
+                    responseString = sr.ReadToEnd();
                     e.Response.Close();
                     data = JsonConvert.DeserializeObject(responseString);
                     value = data.message.Value;

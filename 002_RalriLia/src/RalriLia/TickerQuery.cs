@@ -164,8 +164,7 @@ namespace RalriLia
                 // flag is set; otherwise the cached value is returned unchanged.
                 if (op_option && (value == null || update))
                 {
-                    string status = "";                    
-                    status = get_request(ticker, date, token,mode);
+                    string status = get_request(ticker, date, token,mode);
                     // The service returns the number as a JSON string, so the quotes are stripped
                     // before parsing with the invariant culture.
                     status = status.Replace("\"", "");
@@ -258,16 +257,16 @@ namespace RalriLia
             // The update flag is sent as bool.ToString(), giving "True" or "False".
             string res = string.Format("values={0}&update={1}", to_put, SetValueUpdate.ToString());
 
-            byte[] dataStream = Encoding.UTF8.GetBytes(res);
+            byte[] byteArray = Encoding.UTF8.GetBytes(res);
             // Set the ContentType property of the WebRequest.
             request.ContentType = "application/x-www-form-urlencoded";
 
             // The content length must be set before the request stream is opened.
-            request.ContentLength = dataStream.Length;
+            request.ContentLength = byteArray.Length;
             // Get the request stream.
-            Stream responseStream = request.GetRequestStream();
-            responseStream.Write(dataStream, 0, dataStream.Length);
-            responseStream.Close();
+            Stream dataStream = request.GetRequestStream();
+            dataStream.Write(byteArray, 0, byteArray.Length);
+            dataStream.Close();
 
             string result;
 
@@ -276,11 +275,11 @@ namespace RalriLia
                
                 // Get the original response.
                 WebResponse response = request.GetResponse();
-                responseStream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(responseStream);
-                string text = reader.ReadToEnd();
+                dataStream = response.GetResponseStream();
+                StreamReader reader = new StreamReader(dataStream);
+                reader.ReadToEnd();
                 reader.Close();
-                responseStream.Close();
+                dataStream.Close();
                 response.Close();
                 result = "Success";
             }
