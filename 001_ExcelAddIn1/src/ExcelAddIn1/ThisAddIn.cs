@@ -56,7 +56,7 @@ namespace ExcelAddIn1
         [DebuggerNonUserCode]
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ThisAddIn(ApplicationFactory factory, IServiceProvider serviceProvider)
-            : base((Microsoft.Office.Tools.Factory) factory, serviceProvider, "AddIn", "ThisAddIn") {
+            : base(factory, serviceProvider, "AddIn", "ThisAddIn") {
             missing = Type.Missing;
             Globals.Factory = factory;
         }
@@ -102,7 +102,7 @@ namespace ExcelAddIn1
         {
             if (this.DataHost == null || !this.DataHost.IsCacheInitialized)
                 return;
-            this.DataHost.FillCachedData((object) this);
+            this.DataHost.FillCachedData(this);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -123,21 +123,21 @@ namespace ExcelAddIn1
         [EditorBrowsable(EditorBrowsableState.Advanced)]
         private void StartCaching(string MemberName)
         {
-            this.DataHost.StartCaching((object) this, MemberName);
+            this.DataHost.StartCaching(this, MemberName);
         }
 
         [EditorBrowsable(EditorBrowsableState.Advanced)]
         [DebuggerNonUserCode]
         private void StopCaching(string MemberName)
         {
-            this.DataHost.StopCaching((object) this, MemberName);
+            this.DataHost.StopCaching(this, MemberName);
         }
 
         [EditorBrowsable(EditorBrowsableState.Advanced)]
         [DebuggerNonUserCode]
         private bool IsCached(string MemberName)
         {
-            return this.DataHost.IsCached((object) this, MemberName);
+            return this.DataHost.IsCached(this, MemberName);
         }
 
         [DebuggerNonUserCode]
@@ -165,8 +165,8 @@ namespace ExcelAddIn1
         [EditorBrowsable(EditorBrowsableState.Never)]
         private void InitializeControls()
         {
-            this.CustomTaskPanes = ((Microsoft.Office.Tools.Factory) Globals.Factory).CreateCustomTaskPaneCollection((IServiceProvider) null, (IHostItemProvider) null, "CustomTaskPanes", "CustomTaskPanes", (object) this);
-            this.VstoSmartTags = ((Microsoft.Office.Tools.Factory) Globals.Factory).CreateSmartTagCollection((IServiceProvider) null, (IHostItemProvider) null, "VstoSmartTags", "VstoSmartTags", (object) this);
+            this.CustomTaskPanes = Globals.Factory.CreateCustomTaskPaneCollection(null, null, "CustomTaskPanes", "CustomTaskPanes", this);
+            this.VstoSmartTags = Globals.Factory.CreateSmartTagCollection(null, null, "VstoSmartTags", "VstoSmartTags", this);
         }
 
         [GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "12.0.0.0")]
@@ -180,7 +180,7 @@ namespace ExcelAddIn1
         [DebuggerNonUserCode]
         private bool NeedsFill(string MemberName)
         {
-            return this.DataHost.NeedsFill((object) this, MemberName);
+            return this.DataHost.NeedsFill(this, MemberName);
         }
 
         [GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "12.0.0.0")]

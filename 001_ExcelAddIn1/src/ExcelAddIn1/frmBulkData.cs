@@ -111,7 +111,7 @@ namespace ExcelAddIn1
                     // MaxLength 4 limits typed input to four characters, so "0500" parses to 500.
                     // Text that is not a number, such as "12a", lands in the FormatException
                     // handler.
-                    iLastnPoints = int.Parse(txtLastnPoints.Text.ToString());
+                    iLastnPoints = int.Parse(txtLastnPoints.Text);
                 }
                 catch (System.FormatException fe)
                 {
@@ -221,9 +221,9 @@ namespace ExcelAddIn1
                 // at least three properties.
                 JToken jt = jo.First;
                 jt = jt.Next;   //point to the actual value
-                newWorksheet.Cells[2, Type.Missing][rowCount] = ((Newtonsoft.Json.Linq.JProperty)(object)jt).Value.ToString();
+                newWorksheet.Cells[2, Type.Missing][rowCount] = ((Newtonsoft.Json.Linq.JProperty)jt).Value.ToString();
                 jt = jt.Next;
-                newWorksheet.Cells[1, Type.Missing][rowCount] = ((Newtonsoft.Json.Linq.JProperty)(object)jt).Value.ToString();
+                newWorksheet.Cells[1, Type.Missing][rowCount] = ((Newtonsoft.Json.Linq.JProperty)jt).Value.ToString();
             }
             newWorksheet.Columns.AutoFit();
         }
@@ -275,9 +275,7 @@ namespace ExcelAddIn1
 
             // A JSON body that is not an array gives null. An empty array "[]" returns a JArray
             // with Count 0.
-            JArray ja = JsonConvert.DeserializeObject(jsonData) as JArray;
-
-            return ja;
+            return JsonConvert.DeserializeObject(jsonData) as JArray;
         }
 
         /// <summary>
