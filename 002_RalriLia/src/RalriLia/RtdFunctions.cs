@@ -1,15 +1,15 @@
 using RalriLia;
 using System;
 using Microsoft.Office.Interop.Excel;
-using System.Timers; // Assembly System
+using System.Timers;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Net; // Assembly System
-using System.IO; // Assembly mscorlib
-using Newtonsoft.Json.Linq; // Assembly Newtonsoft.Json
+using System.Net;
+using System.IO;
+using Newtonsoft.Json.Linq;
 using System.Text;
-using Newtonsoft.Json; // Assembly Newtonsoft.Json
+using Newtonsoft.Json;
 
 
 namespace RalriLia
